@@ -1,0 +1,9 @@
+namespace Quarinix.Common
+{
+    /// <summary>
+    /// Common helper functions.
+    /// </summary>
+    public class Helpers
+    {
+    }
+}
