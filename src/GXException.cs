@@ -46,6 +46,13 @@ namespace Quarinix.Common
         }
 
         /// <summary>
+        /// Deserialization constructor.
+        /// </summary>
+        protected GXException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+
+        /// <summary>
         /// Sets serialization data.
         /// </summary>
         [SecurityPermissionAttribute(SecurityAction.LinkDemand, Flags = SecurityPermissionFlag.SerializationFormatter)]

@@ -52,6 +52,105 @@ namespace Quarinix.Common
 		void GetPages(ref CAUUID pPages);
 	}
 
+	/// <summary>
+	/// OLE counted array of GUIDs, as ISpecifyPropertyPages.GetPages fills it.
+	/// </summary>
+	[StructLayout(LayoutKind.Sequential)]
+	public struct CAUUID
+	{
+		public int cElems;
+		public IntPtr pElems;
+	}
+
+	/// <summary>
+	/// Outgoing interface of a media component that raises only error and received events.
+	/// </summary>
+	[ComImport]
+	[Guid("5E11FE91-C430-11D4-8EFB-00A024AB1498")]
+	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+	public interface IGXEvents
+	{
+		void OnError(string error);
+
+		void OnReceived(ref object data, [MarshalAs(UnmanagedType.U1)] bool isPacket, string senderInfo);
+	}
+
+	/// <summary>
+	/// Outgoing interface of a media component. Member order fixes the vtable slots.
+	/// </summary>
+	[ComImport]
+	[Guid("3A204D99-6402-4231-A24E-58107CAC6FB8")]
+	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+	public interface IGXEvents2
+	{
+		void OnAcceptClient(MediaType mediaType, object info, out bool accept);
+
+		void OnClientConnected(MediaType mediaType, object info);
+
+		void OnClientDisconnected(MediaType mediaType, object info);
+
+		void OnDirty(object sender, [MarshalAs(UnmanagedType.U1)] bool isDirty);
+
+		void OnError(string error);
+
+		void OnMediaStateChange(MediaState mediaState, ref bool result);
+
+		void OnReceived(ref object data, [MarshalAs(UnmanagedType.U1)] bool isPacket, string senderInfo);
+	}
+
+	/// <summary>
+	/// .NET events of IGXEvents. The runtime creates IGXEvents_EventProvider for the source.
+	/// </summary>
+	[ComEventInterface(typeof(IGXEvents), typeof(IGXEvents_EventProvider))]
+	[ComVisible(false)]
+	public interface GXEvents
+	{
+		event MediaErrorEventHandler OnError;
+
+		event MediaReceivedEventHandler OnReceived;
+	}
+
+	/// <summary>
+	/// .NET events of IGXEvents2. The runtime creates IGXEvents2_EventProvider for the source.
+	/// </summary>
+	[ComEventInterface(typeof(IGXEvents2), typeof(IGXEvents2_EventProvider))]
+	[ComVisible(false)]
+	public interface GXEvents2
+	{
+		event MediaAcceptClientEventHandler OnAcceptClient;
+
+		event MediaClientConnectedEventHandler OnClientConnected;
+
+		event MediaClientDisconnectedEventHandler OnClientDisconnected;
+
+		event MediaDirtyEventHandler OnDirty;
+
+		event MediaErrorEventHandler OnError;
+
+		event MediaStateChangeEventHandler OnMediaStateChange;
+
+		event MediaReceivedEventHandler OnReceived;
+	}
+
+	/// <summary>
+	/// BugTrap report flags.
+	/// </summary>
+	[Flags]
+	public enum FlagsType
+	{
+		None = 0x0,
+		DetailedMode = 0x1,
+		EditMail = 0x2,
+		AttachReport = 0x4,
+		ListProcesses = 0x8,
+		ShowAdvancedUI = 0x10,
+		ScreenCapture = 0x20,
+		NativeInfo = 0x40,
+		InterceptSUEF = 0x80,
+		DescribeError = 0x100,
+		RestartApp = 0x200
+	}
+
 	public enum IdentificationModes
 	{
 		Active = 4,
@@ -77,7 +176,22 @@ namespace Quarinix.Common
 	public delegate void MediaDirtyEventHandler(object sender, [MarshalAs(UnmanagedType.U1)] bool isDirty);
 
 	[ComVisible(false)]
+	public delegate void MediaErrorEventHandler(string error);
+
+	[ComVisible(false)]
 	public delegate void MediaReceivedEventHandler([In][MarshalAs(UnmanagedType.Struct)] ref object data, [In][MarshalAs(UnmanagedType.U1)] bool isPacket, [In][MarshalAs(UnmanagedType.BStr)] string senderInfo);
+
+	/// <summary>
+	/// States that a media reports in OnMediaStateChange.
+	/// </summary>
+	public enum MediaState
+	{
+		Closed = 0x0,
+		Open = 0x1
+	}
+
+	[ComVisible(false)]
+	public delegate void MediaStateChangeEventHandler(MediaState mediaState, out bool result);
 
 	/// <summary>
 	/// The codes share bits (Gprs 0x31 contains Serial's 0x1) and the enum has no Flags attribute,
