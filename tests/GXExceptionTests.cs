@@ -19,13 +19,13 @@ namespace Quarinix.Common.Tests
         [Fact]
         public void ENotImplThrowsNotImplemented()
         {
-            Assert.Throws<NotImplementedException>(() => new GXException(-2147467263));
+            Assert.Throws<NotImplementedException>(delegate { new GXException(-2147467263); });
         }
 
         [Fact]
         public void OtherCodeThrowsGXExceptionWrappingTheRuntimesException()
         {
-            GXException ex = Assert.Throws<GXException>(() => new GXException(-2147024809, IntPtr.Zero));
+            GXException ex = Assert.Throws<GXException>(delegate { new GXException(-2147024809, IntPtr.Zero); });
             Assert.IsType<ArgumentException>(ex.InnerException);
             Assert.Equal(ex.InnerException.Message, ex.Message);
         }
@@ -33,7 +33,7 @@ namespace Quarinix.Common.Tests
         [Fact]
         public void SerializationRecasesSourceAndHelpLink()
         {
-            GXException ex = Assert.Throws<GXException>(() => new GXException(-2147024809));
+            GXException ex = Assert.Throws<GXException>(delegate { new GXException(-2147024809); });
             ex.Source = "GXCom";
             ex.HelpLink = "HTTP://Help.Example/GX";
             BinaryFormatter formatter = new BinaryFormatter();
