@@ -65,6 +65,8 @@ namespace Quarinix.Common
                         while (index < count);
                     // The release comes only after every sink has been unadvised.
                     Marshal.ReleaseComObject(m_ConnectionPoint);
+                    m_ConnectionPoint = null;
+                    m_aEventSinkHelpers = null;
 				}
 			}
 			catch (Exception exception1)

@@ -58,6 +58,8 @@ namespace Quarinix.Common
 						}
 						while (index < count);
 					Marshal.ReleaseComObject(m_ConnectionPoint);
+					m_ConnectionPoint = null;
+					m_aEventSinkHelpers = null;
 				}
 			}
 			catch (Exception exception1)
