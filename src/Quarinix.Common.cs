@@ -311,7 +311,7 @@ namespace Quarinix.Common.LogWriter
 		Info = 0x4,
 		None = 0x0,
 		Receive = 0x20,
-		Send = 0x10,
+		Send = 0x40,
 		Settings = 0x2,
 		Warning = 0x8
 	}
