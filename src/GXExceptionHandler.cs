@@ -77,6 +77,7 @@ namespace Quarinix.Common
                 if (pKey != null)
                 {
                     szUrl = Convert.ToString(pKey.GetValue("BugServer"));
+                    pKey.Close();
                 }
                 if (szUrl != string.Empty)
                 {
