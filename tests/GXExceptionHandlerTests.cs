@@ -6,6 +6,9 @@ using Microsoft.Win32;
 using Quarinix.Common;
 using Xunit;
 
+// Mono 6.8 was seen to crash, now and then, when two test classes started their tests at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Quarinix.Common.Tests
 {
     /// <summary>
