@@ -30,7 +30,7 @@ namespace Quarinix.Common
         {
         }
 
-        public void OnAcceptClient(MediaType gx_media_type1,object obj1,out bool accept)
+        public void OnAcceptClient(MediaType mediaType,object info,out bool accept)
         {
             // Clients are accepted when no handler is set; a handler's out value replaces this
             // default.
@@ -39,31 +39,31 @@ namespace Quarinix.Common
         
             if(m_OnAcceptClientDelegate!=null)
             {
-                m_OnAcceptClientDelegate(gx_media_type1,obj1, out accept);
+                m_OnAcceptClientDelegate(mediaType,info, out accept);
             }
         }
         
-        public void OnClientConnected(MediaType gx_media_type1, object obj1)
+        public void OnClientConnected(MediaType mediaType, object info)
         {
             if(m_OnClientConnectedDelegate!=null)
             {
-                m_OnClientConnectedDelegate(gx_media_type1,obj1);
+                m_OnClientConnectedDelegate(mediaType,info);
             }
         }
         
-        public void OnClientDisconnected(MediaType gx_media_type1, object obj1)
+        public void OnClientDisconnected(MediaType mediaType, object info)
         {
             if(m_OnClientDisconnectedDelegate!=null)
             {
-                m_OnClientDisconnectedDelegate(gx_media_type1,obj1);
+                m_OnClientDisconnectedDelegate(mediaType,info);
             }
         }
         
-        public void OnDirty(object obj1, [MarshalAs(UnmanagedType.U1)]bool flag1)
+        public void OnDirty(object sender, [MarshalAs(UnmanagedType.U1)]bool isDirty)
         {
             if(m_OnDirtyDelegate!=null)
             {
-                m_OnDirtyDelegate(obj1,flag1);
+                m_OnDirtyDelegate(sender,isDirty);
             }
         }
         
@@ -75,23 +75,23 @@ namespace Quarinix.Common
             }
         }
         
-        public void OnMediaStateChange(MediaState gx_media_state_change1,ref bool	flagRef1)
+        public void OnMediaStateChange(MediaState mediaState,ref bool	result)
         {
             if(m_OnMediaStateChangeDelegate!=null)
             {
                 // The handler gets the flag as out and must assign it. With no handler, the
                 // caller's value is returned unchanged.
-                m_OnMediaStateChangeDelegate(gx_media_state_change1,out flagRef1);
+                m_OnMediaStateChangeDelegate(mediaState,out result);
             }
         }
         
-        public void OnReceived(ref object	objRef1, [MarshalAs(UnmanagedType.U1)]bool flag1, string text1)
+        public void OnReceived(ref object	data, [MarshalAs(UnmanagedType.U1)]bool isPacket, string senderInfo)
         {
             if(m_OnReceivedDelegate!=null)
             {
-                // The handler may replace objRef1, and the replacement is passed back to the event
+                // The handler may replace data, and the replacement is passed back to the event
                 // source.
-                m_OnReceivedDelegate(ref objRef1,flag1,text1);
+                m_OnReceivedDelegate(ref data,isPacket,senderInfo);
             }
         }
     }

@@ -21,22 +21,22 @@ namespace Quarinix.Common
         {
         }
 
-        public void OnError(string textRef1)
+        public void OnError(string error)
         {
             if(m_OnErrorDelegate!=null)
             {
-                m_OnErrorDelegate(textRef1);
+                m_OnErrorDelegate(error);
             }
         }
 
         /// <summary>
-        /// With no handler the data is dropped and objRef1 is returned unchanged.
+        /// With no handler the data is dropped and data is returned unchanged.
         /// </summary>
-        public void OnReceived(ref object objRef1, [MarshalAs(UnmanagedType.U1)]bool flag1, string text1)
+        public void OnReceived(ref object data, [MarshalAs(UnmanagedType.U1)]bool isPacket, string senderInfo)
         {
             if(m_OnReceivedDelegate!=null)
             {
-                m_OnReceivedDelegate(ref objRef1,flag1,text1);
+                m_OnReceivedDelegate(ref data,isPacket,senderInfo);
             }
         }
     }
