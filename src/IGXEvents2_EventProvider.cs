@@ -25,9 +25,9 @@ namespace Quarinix.Common
 		/// A source without IConnectionPointContainer throws InvalidCastException here. No
 		/// connection point is looked up until the first handler is added.
 		/// </summary>
-		public IGXEvents2_EventProvider(object obj1)
+		public IGXEvents2_EventProvider(object source)
 		{
-			m_ConnectionPointContainer = (IConnectionPointContainer)obj1;
+			m_ConnectionPointContainer = (IConnectionPointContainer)source;
 		}
 
 		/// <summary>
@@ -39,12 +39,8 @@ namespace Quarinix.Common
 			
 			int count;
 			int index;
-			Exception ex;
 			IGXEvents2_SinkHelper sinkHelper;
 
-			ex = null;
-			sinkHelper = null;
-			
             System.Threading.Monitor.Enter(this);
 			try
 			{
@@ -69,9 +65,8 @@ namespace Quarinix.Common
                     m_aEventSinkHelpers = null;
 				}
 			}
-			catch (Exception exception1)
+			catch (Exception ex)
 			{
-				ex = exception1;
 				throw ex;
 			}			
             finally
@@ -552,8 +547,6 @@ namespace Quarinix.Common
 		{
             byte[] GUIDByte = null;
 			IConnectionPoint point = null;
-			GUIDByte = null;
-			point = null;
 			
             GUIDByte = new byte[16];
             GUIDByte[0] = 153;
@@ -575,8 +568,7 @@ namespace Quarinix.Common
             
             // Guid(byte[]) needs exactly 16 bytes and reads its first three fields little-endian.
             // Keep the bytes in this order.
-            Guid _uuid = new Guid(GUIDByte);
-			Guid riid = _uuid;
+            Guid riid = new Guid(GUIDByte);
 			m_ConnectionPointContainer.FindConnectionPoint(ref riid, out point);
 			m_ConnectionPoint = point;
 			// A new, empty list replaces any old one. The add accessors call Init only while no

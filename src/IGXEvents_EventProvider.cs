@@ -21,9 +21,9 @@ namespace Quarinix.Common
 
 		#region Constructors and destructors.
 
-		public IGXEvents_EventProvider(object obj1)
+		public IGXEvents_EventProvider(object source)
 		{
-			m_ConnectionPointContainer = (IConnectionPointContainer)obj1;
+			m_ConnectionPointContainer = (IConnectionPointContainer)source;
 		}
 
 		/// <summary>
@@ -34,12 +34,8 @@ namespace Quarinix.Common
 		{
 			int count;
 			int index;
-			Exception ex;
 			IGXEvents_SinkHelper sinkHelper;
 
-			ex = null;
-			sinkHelper = null;
-			
 			System.Threading.Monitor.Enter(this);
 			try
 			{
@@ -62,9 +58,8 @@ namespace Quarinix.Common
 					m_aEventSinkHelpers = null;
 				}
 			}
-			catch (Exception exception1)
+			catch (Exception ex)
 			{
-				ex = exception1;
 				throw ex;
 			}			
 			finally
@@ -220,8 +215,6 @@ namespace Quarinix.Common
 		{
 			byte[] GUIDByte = null;
 			IConnectionPoint point = null;
-			GUIDByte = null;
-			point = null;
 			
 			GUIDByte = new byte[16];
 			GUIDByte[0] = 145;
@@ -242,8 +235,7 @@ namespace Quarinix.Common
 			GUIDByte[15] = 152;
 			// Guid(byte[]) reads its first three fields little-endian, so the byte order must stay
 			// as written.
-			Guid _uuid = new Guid(GUIDByte);
-			Guid riid = _uuid;
+			Guid riid = new Guid(GUIDByte);
 			m_ConnectionPointContainer.FindConnectionPoint(ref riid, out point);
 			m_ConnectionPoint = point;
 			m_aEventSinkHelpers = new ArrayList();
