@@ -17,8 +17,8 @@ namespace Quarinix.Common
 		/// </summary>
 		private GXExceptionHandler(){}
 
-        //BugTrap module handle.
-        private static object g_hmodBugTrap = null;
+        //BugTrap exception handler wrapper.
+        private static object g_BugTrapHandler = null;
 
         /// <summary>
         /// Install exception handle.
@@ -35,12 +35,11 @@ namespace Quarinix.Common
             Type objectType = null;
             string szUrl;
             RegistryKey pKey = null;
-            szUrl = null;
             string strPath;
             ObjectHandle handle = null;
             // Install acts only while no handler is held, so repeated calls do nothing until
             // Uninstall clears it.
-            if (g_hmodBugTrap == null)
+            if (g_BugTrapHandler == null)
             {
                 strPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles);
                 strPath = strPath + "\\Quarinix\\GXCom\\BugTrapN.dll";
@@ -54,19 +53,19 @@ namespace Quarinix.Common
                 handle = Activator.CreateInstanceFrom(strPath, "IntelleSoft.BugTrap.ExceptionHandler");
                 // The wrapper is loaded from a file path at run time, so all its settings are set
                 // by reflection on the unwrapped object.
-                g_hmodBugTrap = handle.Unwrap();
-                objectType = g_hmodBugTrap.GetType(); 
+                g_BugTrapHandler = handle.Unwrap();
+                objectType = g_BugTrapHandler.GetType(); 
                 // Setup error settings
-                objectType.GetProperty("AppName").SetValue(g_hmodBugTrap, applicationName, null); 
+                objectType.GetProperty("AppName").SetValue(g_BugTrapHandler, applicationName, null); 
                 // Setup flags
-                objectType.GetProperty("Flags").SetValue(g_hmodBugTrap, flags, null);
-                objectType.GetProperty("SupportPort").SetValue(g_hmodBugTrap, (short)80, null);
-                objectType.GetProperty("SupportURL").SetValue(g_hmodBugTrap, "http://www.vendor.example", null);
-                objectType.GetProperty("SupportEMail").SetValue(g_hmodBugTrap, "products@vendor.example", null);
+                objectType.GetProperty("Flags").SetValue(g_BugTrapHandler, flags, null);
+                objectType.GetProperty("SupportPort").SetValue(g_BugTrapHandler, (short)80, null);
+                objectType.GetProperty("SupportURL").SetValue(g_BugTrapHandler, "http://www.vendor.example", null);
+                objectType.GetProperty("SupportEMail").SetValue(g_BugTrapHandler, "products@vendor.example", null);
                 // Setup mini dump type
-                objectType.GetProperty("DumpType").SetValue(g_hmodBugTrap, type, null);
+                objectType.GetProperty("DumpType").SetValue(g_BugTrapHandler, type, null);
                 // info must not be null, because its FileVersion is read here.
-                objectType.GetProperty("AppVersion").SetValue(g_hmodBugTrap, info.FileVersion, null); 
+                objectType.GetProperty("AppVersion").SetValue(g_BugTrapHandler, info.FileVersion, null); 
 
 
                 // Read server address from the settings.
@@ -86,14 +85,14 @@ namespace Quarinix.Common
                         szUrl = szUrl + "/";
                     }
                     szUrl = szUrl + "bugtrap/RequestHandler.aspx";
-                    objectType.GetProperty("SupportHost").SetValue(g_hmodBugTrap, szUrl, null);
+                    objectType.GetProperty("SupportHost").SetValue(g_BugTrapHandler, szUrl, null);
                 }
                 else //Use default settings.
                 {
-                    objectType.GetProperty("SupportHost").SetValue(g_hmodBugTrap, "http://bugs.vendor.example/bugtrap/RequestHandler.aspx", null);
+                    objectType.GetProperty("SupportHost").SetValue(g_BugTrapHandler, "http://bugs.vendor.example/bugtrap/RequestHandler.aspx", null);
                 }
                 // Install handler 
-                objectType.InvokeMember("InstallHandler", BindingFlags.InvokeMethod, null, g_hmodBugTrap, null);
+                objectType.InvokeMember("InstallHandler", BindingFlags.InvokeMethod, null, g_BugTrapHandler, null);
             }
         }
 
@@ -104,13 +103,13 @@ namespace Quarinix.Common
         {
             Type objectType = null;
             //If handler is installed.
-            if (g_hmodBugTrap != null)
+            if (g_BugTrapHandler != null)
             {
-                objectType = g_hmodBugTrap.GetType();
+                objectType = g_BugTrapHandler.GetType();
                 // Uninstall handler
-                objectType.InvokeMember("UninstallHandler", BindingFlags.InvokeMethod, null, g_hmodBugTrap, null);
+                objectType.InvokeMember("UninstallHandler", BindingFlags.InvokeMethod, null, g_BugTrapHandler, null);
                 // Clearing the handle lets a later Install load and install the handler again.
-                g_hmodBugTrap = null;
+                g_BugTrapHandler = null;
             }
         }
 	}

@@ -38,7 +38,7 @@ namespace Quarinix.Common.Tests
 
         private static object Installed()
         {
-            return typeof(GXExceptionHandler).GetField("g_hmodBugTrap", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            return typeof(GXExceptionHandler).GetField("g_BugTrapHandler", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
         }
 
         private static object Get(object handler, string name)
