@@ -108,7 +108,7 @@ namespace Quarinix.Common
                 objectType = g_BugTrapHandler.GetType();
                 // Uninstall handler
                 objectType.InvokeMember("UninstallHandler", BindingFlags.InvokeMethod, null, g_BugTrapHandler, null);
-                // Clearing the handle lets a later Install load and install the handler again.
+                // Clearing the handler lets a later Install load and install the handler again.
                 g_BugTrapHandler = null;
             }
         }

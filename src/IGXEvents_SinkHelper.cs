@@ -30,7 +30,7 @@ namespace Quarinix.Common
         }
 
         /// <summary>
-        /// With no handler the data is dropped and data is returned unchanged.
+        /// With no handler the received data is dropped and returned unchanged.
         /// </summary>
         public void OnReceived(ref object data, [MarshalAs(UnmanagedType.U1)]bool isPacket, string senderInfo)
         {
